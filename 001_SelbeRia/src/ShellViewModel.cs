@@ -309,7 +309,7 @@ namespace SelbeRia
                         }
                     }
                    
-                    ActivateItem(Items[0]);
+                    ActivateItemAsync(Items[0]);
                 }
                 catch { }
             }
@@ -391,13 +391,13 @@ namespace SelbeRia
             // ignored.
             if (!(sender is System.Windows.Controls.ContextMenu)) { return; }
 
-            ActivateItem(new TA604DViewModel());
+            ActivateItemAsync(new TA604DViewModel());
         }
         private void OnAddTA804DCommand(object sender, ExecutedRoutedEventArgs e)
         {
             if (!(sender is System.Windows.Controls.ContextMenu)) { return; }
 
-            ActivateItem(new TA804DViewModel());
+            ActivateItemAsync(new TA804DViewModel());
         }
         private void CanOnAddFileCommand(object sender, CanExecuteRoutedEventArgs e)
         {
@@ -418,9 +418,9 @@ namespace SelbeRia
             }
 
             if (ta.Amp_Model == ModelType.CA4_600D)
-                ActivateItem(new TA604DViewModel(ta));
+                ActivateItemAsync(new TA604DViewModel(ta));
             if (ta.Amp_Model == ModelType.CA4_800D)
-                ActivateItem(new TA804DViewModel(ta));
+                ActivateItemAsync(new TA804DViewModel(ta));
         }
 
         private void OnRemoveAmpplifierCommand(object sender, ExecutedRoutedEventArgs e)
@@ -432,7 +432,7 @@ namespace SelbeRia
             {
                 // The button's DataContext must be one of Items. Otherwise IndexOf returns -1 and
                 // the indexer throws.
-                DeactivateItem(Items[Items.IndexOf(btn.DataContext)], close: true);
+                DeactivateItemAsync(Items[Items.IndexOf(btn.DataContext)], close: true);
                 Items.Refresh();
             }
             // When the last device is removed, the flags are reset so that closing or opening an

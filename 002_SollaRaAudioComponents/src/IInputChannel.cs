@@ -28,7 +28,7 @@ namespace SollaRa.Audio.Components {
         IEQ EQ3 { get; set; }
         IEQ EQ4 { get; set; }
         IEQ EQ5 { get; set; }
-        object Clone();
+        IInputPreset Clone();
 
         event EventHandler<RoutedPropertyChangedEventArgs<bool>> InputPresetChanged;
     }

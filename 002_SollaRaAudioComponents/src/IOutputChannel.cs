@@ -30,6 +30,6 @@ namespace SollaRa.Audio.Components {
         IEQ EQ3 { get; set; }
         IEQ EQ4 { get; set; }
         ILimiter Limiter { get; set; }
-        object Clone();
+        IOutputPreset Clone();
     }
 }

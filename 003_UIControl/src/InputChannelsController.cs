@@ -7,7 +7,6 @@ namespace UIControl
     using System.Windows.Controls;
     using System.Windows.Input;
     using System.Windows.Threading;
-    using UIControl.Converter;
 
     /// <summary>
     /// Template parts this control looks up by name in OnApplyTemplate; parts that are not found

@@ -157,7 +157,7 @@ namespace SollaRa.Audio.Components.ViewModels
 		/// copied and starts false. The casts throw InvalidCastException if a band's Clone returns
 		/// anything other than an EQViewModel.
 		/// </summary>
-		public object Clone()
+		public IInputPreset Clone()
 		{
 			InputPresetViewModel model = new InputPresetViewModel();
 			model.Name = Name;

@@ -118,7 +118,7 @@ namespace SollaRa.Audio.Components.ViewModels
         /// LimiterViewModel, and a null part throws. The limiter clone is built through its
         /// constructor, so its voltage is re-clamped.
         /// </summary>
-        public object Clone()
+        public IOutputPreset Clone()
         {
             return new OutputPresetViewModel()
             {

@@ -1,5 +1,4 @@
 using Caliburn.Micro;
-using SollaRa.Audio.Components.Interfaces;
 using System;
 using System.Windows;
 namespace SollaRa.Audio.Components.ViewModels
