@@ -338,18 +338,21 @@ namespace UIControl
         }
         /// <summary>
         /// For Custom, saves a snapshot of the current EQ and exposes the command as SaveCommand.
-        /// For Load file, exposes it as OpenCommand.
+        /// For Load file, exposes it as OpenCommand. The property is cleared first, so that it
+        /// changes, and its binding runs, on every click.
         /// </summary>
         protected void OnButtonClick()
         {
             if (InputChannel.SelectedPreset == 0)
             {
                 InputChannel.CustomPreset = InputChannel.CurrentPreset.Clone();
+                SaveCommand = null;
                 SaveCommand = ButtonClickCommand;
                 return;
             }
             if (InputChannel.SelectedPreset == 1)
             {
+                OpenCommand = null;
                 OpenCommand = ButtonClickCommand;
                 // When a file preset exists it replaces the current preset, moving the band
                 // handlers from the old preset to the new one.
