@@ -3,6 +3,7 @@ namespace UIControl
     using Caliburn.Micro;
     using SollaRa.Audio.Components;
     using System;
+    using System.ComponentModel;
     using System.Windows;
     using System.Windows.Controls;
     using System.Windows.Input;
@@ -300,6 +301,30 @@ namespace UIControl
             // go through preset_SelectionChanged.
             m_Preset.SelectionChanged += preset_SelectionChanged;
             m_Preset.PreviewMouseWheel += ComboBox_PreviewMouseWheel;
+            if (InputChannel is INotifyPropertyChanged channel)
+            {
+                channel.PropertyChanged += InputChannel_PropertyChanged;
+            }
+        }
+
+        /// <summary>
+        /// A preset that the model puts in place itself, as a device Load does, gets the band
+        /// handlers too. They are removed first, so a preset never holds them twice from here.
+        /// </summary>
+        private void InputChannel_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName != nameof(IInputChannel.CurrentPreset) || InputChannel.CurrentPreset == null)
+                return;
+            InputChannel.CurrentPreset.EQ1.EQChanged -= InputChannelControllerChanged;
+            InputChannel.CurrentPreset.EQ2.EQChanged -= InputChannelControllerChanged;
+            InputChannel.CurrentPreset.EQ3.EQChanged -= InputChannelControllerChanged;
+            InputChannel.CurrentPreset.EQ4.EQChanged -= InputChannelControllerChanged;
+            InputChannel.CurrentPreset.EQ5.EQChanged -= InputChannelControllerChanged;
+            InputChannel.CurrentPreset.EQ1.EQChanged += InputChannelControllerChanged;
+            InputChannel.CurrentPreset.EQ2.EQChanged += InputChannelControllerChanged;
+            InputChannel.CurrentPreset.EQ3.EQChanged += InputChannelControllerChanged;
+            InputChannel.CurrentPreset.EQ4.EQChanged += InputChannelControllerChanged;
+            InputChannel.CurrentPreset.EQ5.EQChanged += InputChannelControllerChanged;
         }
 
         /// <summary>
@@ -319,6 +344,10 @@ namespace UIControl
 
             m_Preset.SelectionChanged -= preset_SelectionChanged;
             m_Preset.PreviewMouseWheel -= ComboBox_PreviewMouseWheel;
+            if (InputChannel is INotifyPropertyChanged channel)
+            {
+                channel.PropertyChanged -= InputChannel_PropertyChanged;
+            }
         }
 
 

@@ -1,6 +1,7 @@
 namespace UIControl
 {
     using SollaRa.Audio.Components;
+    using System.ComponentModel;
     using System.Windows;
     using System.Windows.Controls;
     using System.Windows.Input;
@@ -199,6 +200,22 @@ namespace UIControl
 
             m_Preset.SelectionChanged += preset_SelectionChanged;
             m_Preset.PreviewMouseWheel += ComboBox_PreviewMouseWheel;
+            if (OutputChannel is INotifyPropertyChanged channel)
+            {
+                channel.PropertyChanged += OutputChannel_PropertyChanged;
+            }
+        }
+
+        /// <summary>
+        /// A preset that the model puts in place itself, as a device Load does, gets the handlers
+        /// too.
+        /// </summary>
+        private void OutputChannel_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == nameof(IOutputChannel.CurrentPreset) && OutputChannel.CurrentPreset != null)
+            {
+                AttachPresetHandlers();
+            }
         }
 
         private void OutputChannelsController_UnLoaded(object sender, RoutedEventArgs e)
@@ -210,6 +227,10 @@ namespace UIControl
 
             m_Preset.SelectionChanged -= preset_SelectionChanged;
             m_Preset.PreviewMouseWheel -= ComboBox_PreviewMouseWheel;
+            if (OutputChannel is INotifyPropertyChanged channel)
+            {
+                channel.PropertyChanged -= OutputChannel_PropertyChanged;
+            }
         }
 
         protected static void OnButtonCommand(object sender, ExecutedRoutedEventArgs e)

@@ -1207,8 +1207,8 @@ namespace SelbeRia.Modules
             preset.EQ4.SetDataByte(eq4);
             preset.EQ5.SetDataByte(eq5);
 
-            // Select 0 stores into CustomPreset and 1 into FilePreset. Other values drop the
-            // preset but still reach SelectedPreset.
+            // Select 0 also stores it into CustomPreset and 1 into FilePreset. Whatever the
+            // select, the received preset becomes the current one.
             if (select == 0)
             {
                 channel.CustomPreset = preset;
@@ -1217,6 +1217,7 @@ namespace SelbeRia.Modules
             {
                 channel.FilePreset = preset;
             }
+            channel.CurrentPreset = preset;
 
             channel.SelectedPreset = select;
 
@@ -1274,10 +1275,10 @@ namespace SelbeRia.Modules
             mList[6].SetDataByte(m7);
             mList[7].SetDataByte(m8);
 
-            // SysMatrix is replaced by a new instance. The MatrixChanged handler the constructors
-            // attached stays on the old instance and is not on this one.
+            // SysMatrix is replaced by a new instance, so ParamChanged is joined to it again.
             SysMatrix = new Matrix_2x4ViewModel(mList);
             SysMatrix.IsChanged = false;
+            SysMatrix.MatrixChanged += ParamChanged;
         }
 
         /// <summary>
@@ -1355,8 +1356,8 @@ namespace SelbeRia.Modules
             channel.Delay = (double)del / 100;
             channel.Limiter = (double)limt / 10;
 
-            // Select 0 stores into CustomPreset and 1 into FilePreset. Any other value drops the
-            // received preset but is still written to SelectedPreset.
+            // Select 0 also stores it into CustomPreset and 1 into FilePreset. Whatever the
+            // select, the received preset becomes the current one.
             if (select == 0)
             {
                 channel.CustomPreset = preset;
@@ -1365,6 +1366,7 @@ namespace SelbeRia.Modules
             {
                 channel.FilePreset = preset;
             }
+            channel.CurrentPreset = preset;
 
             channel.SelectedPreset = select;
 
@@ -1385,9 +1387,10 @@ namespace SelbeRia.Modules
 
             InputPriorityViewModel chmgr = new InputPriorityViewModel();
             chmgr.SetDataByte(setting);
-            // InPriority is replaced by a new instance built from the parsed values. The
-            // InputPriorityChanged handler the constructors attached stays on the old instance.
+            // InPriority is replaced by a new instance built from the parsed values, so
+            // ParamChanged is joined to it again.
             InPriority = new InputPriorityViewModel(chmgr.State, chmgr.InputChannel, chmgr.Trigger, chmgr.Overrun, chmgr.Release, chmgr.Gain);
+            InPriority.InputPriorityChanged += ParamChanged;
 
         }
 

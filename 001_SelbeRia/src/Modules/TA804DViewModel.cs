@@ -1229,6 +1229,8 @@ namespace SelbeRia.Modules
             {
                 channel.FilePreset = inputPreset;
             }
+            // Whatever the selection, the received preset becomes the current one.
+            channel.CurrentPreset = inputPreset;
             channel.SelectedPreset = selected;
 
             channel.IsChanged = false;
@@ -1292,6 +1294,8 @@ namespace SelbeRia.Modules
 
             this.SysMatrix = new Matrix_2x4ViewModel(_matrix);
             this.SysMatrix.IsChanged = false;
+            // The new instance is joined to ParamChanged, as the constructors join the first one.
+            this.SysMatrix.MatrixChanged += ParamChanged;
         }
         /// <summary>
         /// Reply layout, 60 bytes in all: type, preset index, 20-byte name, 2-byte delay, 2-byte
@@ -1357,7 +1361,8 @@ namespace SelbeRia.Modules
             channel.Delay = (double)delay / 100;
             channel.Limiter = (double)limiter / 10;
 
-            // Any other preset index replaces neither preset and only changes the selection.
+            // Any other preset index replaces neither stored preset; whatever the index, the
+            // received preset becomes the current one.
             if (selected == (int)PresetDefault.DEFAULT)
             {
                 channel.CustomPreset = outPreset;
@@ -1366,6 +1371,7 @@ namespace SelbeRia.Modules
             {
                 channel.FilePreset = outPreset;
             }
+            channel.CurrentPreset = outPreset;
             channel.SelectedPreset = selected;
 
             // Cleared last so ScanDataChanged does not pick up this reply and send it back to the
@@ -1375,7 +1381,7 @@ namespace SelbeRia.Modules
         /// <summary>
         /// Reply layout, 11 bytes: the type byte, then 10 priority bytes from offset 1. They are
         /// decoded into a scratch instance and copied through the constructor into a new
-        /// InPriority.
+        /// InPriority, which is joined to ParamChanged.
         /// </summary>
         public void SetDataChanged(IInputPriority priority, byte[] data)
         {
@@ -1392,6 +1398,7 @@ namespace SelbeRia.Modules
                 _inputPriority.Release,
                 _inputPriority.Gain
                 );
+            InPriority.InputPriorityChanged += ParamChanged;
         }
 
         /// <summary>

@@ -6,8 +6,7 @@ using Caliburn.Micro;
 namespace SollaRa.Audio.Components.ViewModels
 {
     /// <summary>
-    /// Holds the matrix cells but does not subscribe to their events; IsChanged has to be set from
-    /// outside.
+    /// Holds the matrix cells and listens to them: a cell's MatrixChanged sets IsChanged.
     /// </summary>
     public class Matrix_2x4ViewModel : PropertyChangedBase,IMatrix_2x4
     {
@@ -19,6 +18,7 @@ namespace SollaRa.Audio.Components.ViewModels
             set { 
                 // The setter copies the list; the constructor keeps the caller's list.
                 m_Matrix = new List<IMatrix>(value);
+                ListenToCells();
                 NotifyOfPropertyChange(() => MatrixChannel);
             }
         }
@@ -45,6 +45,20 @@ namespace SollaRa.Audio.Components.ViewModels
         public Matrix_2x4ViewModel(List<IMatrix> matrix)
         {
             m_Matrix = matrix;
+            ListenToCells();
+        }
+
+        private void ListenToCells()
+        {
+            foreach (IMatrix cell in m_Matrix)
+            {
+                cell.MatrixChanged += Cell_MatrixChanged;
+            }
+        }
+
+        private void Cell_MatrixChanged(object sender, RoutedPropertyChangedEventArgs<bool> e)
+        {
+            IsChanged = e.NewValue;
         }
 
         protected virtual void OnMatrixChanged(bool oldValue, bool newValue)

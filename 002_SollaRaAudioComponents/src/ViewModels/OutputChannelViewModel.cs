@@ -324,7 +324,7 @@ namespace SollaRa.Audio.Components.ViewModels
         /// </summary>
         public byte[] GetDelayDataByte()
         {
-            int data = (int)(Math.Round(Delay, 3) * 100);
+            int data = (int)Math.Round(Delay * 100);
             byte dataH = (byte)((data & 0xFF00) >> 8);
             byte dataL = (byte)(data & 0xFF);
             return new byte[] { dataH, dataL };
