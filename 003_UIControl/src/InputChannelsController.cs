@@ -6,6 +6,7 @@ namespace UIControl
     using System.ComponentModel;
     using System.Windows;
     using System.Windows.Controls;
+    using System.Windows.Data;
     using System.Windows.Input;
     using System.Windows.Threading;
 
@@ -152,6 +153,8 @@ namespace UIControl
             // Set before SelectionChanged is hooked in the Loaded handler, so restoring the saved
             // index does not run preset_SelectionChanged or mark the channel changed.
             m_Preset.SelectedIndex = InputChannel.SelectedPreset;
+            // Bound two-way once the items are there, so that the combo and the channel agree.
+            m_Preset.SetBinding(ComboBox.SelectedIndexProperty, new Binding("InputChannel.SelectedPreset") { Source = this, Mode = BindingMode.TwoWay });
 
             Loaded += InputChannelsController_Loaded;
             Unloaded += InputChannelsController_UnLoaded;

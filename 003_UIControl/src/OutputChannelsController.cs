@@ -4,6 +4,7 @@ namespace UIControl
     using System.ComponentModel;
     using System.Windows;
     using System.Windows.Controls;
+    using System.Windows.Data;
     using System.Windows.Input;
 
     /// <summary>
@@ -80,6 +81,7 @@ namespace UIControl
             m_Preset.Items.Add("Flat");
 
             m_Preset.SelectedIndex = OutputChannel.SelectedPreset;
+            m_Preset.SetBinding(ComboBox.SelectedIndexProperty, new Binding("OutputChannel.SelectedPreset") { Source = this, Mode = BindingMode.TwoWay });
 
             Loaded += OutputChannelsController_Loaded;
             Unloaded += OutputChannelsController_UnLoaded;
