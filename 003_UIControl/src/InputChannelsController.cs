@@ -241,11 +241,7 @@ namespace UIControl
             }
 
             // The new current preset's bands are hooked so that the next edit switches to Custom.
-            InputChannel.CurrentPreset.EQ1.EQChanged += InputChannelControllerChanged;
-            InputChannel.CurrentPreset.EQ2.EQChanged += InputChannelControllerChanged;
-            InputChannel.CurrentPreset.EQ3.EQChanged += InputChannelControllerChanged;
-            InputChannel.CurrentPreset.EQ4.EQChanged += InputChannelControllerChanged;
-            InputChannel.CurrentPreset.EQ5.EQChanged += InputChannelControllerChanged;
+            AttachPresetHandlers();
             InputChannel.IsChanged = true;
         }
 
@@ -312,12 +308,22 @@ namespace UIControl
 
         /// <summary>
         /// A preset that the model puts in place itself, as a device Load does, gets the band
-        /// handlers too. They are removed first, so a preset never holds them twice from here.
+        /// handlers too.
         /// </summary>
         private void InputChannel_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            if (e.PropertyName != nameof(IInputChannel.CurrentPreset) || InputChannel.CurrentPreset == null)
-                return;
+            if (e.PropertyName == nameof(IInputChannel.CurrentPreset) && InputChannel.CurrentPreset != null)
+            {
+                AttachPresetHandlers();
+            }
+        }
+
+        /// <summary>
+        /// Hooks the current preset's bands, removing the handlers first, so that a preset never
+        /// holds them twice when an assignment has already hooked it through PropertyChanged.
+        /// </summary>
+        private void AttachPresetHandlers()
+        {
             InputChannel.CurrentPreset.EQ1.EQChanged -= InputChannelControllerChanged;
             InputChannel.CurrentPreset.EQ2.EQChanged -= InputChannelControllerChanged;
             InputChannel.CurrentPreset.EQ3.EQChanged -= InputChannelControllerChanged;
@@ -400,11 +406,7 @@ namespace UIControl
                     m_PresetName.Text = InputChannel.FilePreset.Name;
                     m_PresetName.ToolTip = InputChannel.FilePreset.Name;
 
-                    InputChannel.CurrentPreset.EQ1.EQChanged += InputChannelControllerChanged;
-                    InputChannel.CurrentPreset.EQ2.EQChanged += InputChannelControllerChanged;
-                    InputChannel.CurrentPreset.EQ3.EQChanged += InputChannelControllerChanged;
-                    InputChannel.CurrentPreset.EQ4.EQChanged += InputChannelControllerChanged;
-                    InputChannel.CurrentPreset.EQ5.EQChanged += InputChannelControllerChanged;
+                    AttachPresetHandlers();
                     InputChannel.IsChanged = true;
                 }
                 else
