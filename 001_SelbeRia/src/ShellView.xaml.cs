@@ -1,5 +1,7 @@
+using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
+using SelbeRia.Modules;
 
 namespace SelbeRia
 {
@@ -12,6 +14,8 @@ namespace SelbeRia
         {
             // Builds the named controls that Caliburn.Micro binds to by name.
             InitializeComponent();
+
+            DataContextChanged += (sender, e) => ((INotifyPropertyChanged)e.NewValue).PropertyChanged += Shell_PropertyChanged;
         }
 
         /// <summary>
@@ -21,6 +25,25 @@ namespace SelbeRia
         {
             MainContextMenu.PlacementTarget = AddButton;
             MainContextMenu.IsOpen = true;
+        }
+
+        /// <summary>
+        /// Every activation shows a new view made for the active amplifier, as a view locator
+        /// would. The old view leaves the tree, so its channel controls unhook when they unload,
+        /// and the new view's controls bind their own channels when they load.
+        /// </summary>
+        private void Shell_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName != "ActiveItem") return;
+
+            object item = ((ShellViewModel)sender).ActiveItem;
+            FrameworkElement view = null;
+
+            if (item is TA604DViewModel) view = new TA604DView();
+            if (item is TA804DViewModel) view = new TA804DView();
+            if (view != null) view.DataContext = item;
+
+            ActiveItem.Content = view;
         }
     }
 }

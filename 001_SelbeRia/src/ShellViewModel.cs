@@ -341,9 +341,11 @@ namespace SelbeRia
         {
             // Load does nothing while the active device is connected. Otherwise all items are
             // marked disconnected before the connection is rebuilt and the load starts.
-            // usb.ActiveDevice must already be set by an activation.
+            // usb.ActiveDevice must already be set by an activation. Unsaved changes are offered
+            // for saving first, as Open does before it replaces the project.
             if (!usb.ActiveDevice.IsConnected)
             {
+                if (IsChanged) { MessageBoxLoad(); }
                 foreach (IAmplifier item in Items)
                 {
                     item.IsConnected = false;
