@@ -409,9 +409,9 @@ namespace SelbeRia
         {
             if (!(sender is System.Windows.Controls.ContextMenu)) { return; }
 
-            TA ta = (TA)fm.DeserializeAmplifier();
+            TA ta = fm.DeserializeAmplifier() as TA;
 
-            // A null result means no preset was read, and the project is left unchanged.
+            // A null result means no amplifier was read, and the project is left unchanged.
             if (ta == null) { return; }
             // A preset file without priority settings gets the same default that Open applies.
             if (ta.InPriority == null)

@@ -33,7 +33,8 @@ namespace SollaRa.Audio.Components
 			}
 			else if (this.SelectedPreset == 1)
 			{
-				this.Preset = new InputPreset(channel.FilePreset);
+				// With no file loaded yet, the control keeps the current EQ, so that is saved.
+				this.Preset = new InputPreset(channel.FilePreset ?? channel.CurrentPreset);
 			}
 			else
 			{

@@ -37,7 +37,8 @@ namespace SollaRa.Audio.Components
 			}
 			else if (this.SelectedPreset == 1)
 			{
-				this.Preset = new OutputPreset(channel.FilePreset);
+				// With no file loaded yet, the control keeps the current EQ, so that is saved.
+				this.Preset = new OutputPreset(channel.FilePreset ?? channel.CurrentPreset);
 			}
 			else
 			{
