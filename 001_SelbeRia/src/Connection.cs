@@ -253,6 +253,9 @@ namespace SelbeRia
                     OnIsActiveDataTransfer(false, true);
                     dispatcherUpdateTimer.Interval = new TimeSpan(0, 0, 5);
                     DeviceUpdatingProcess = true;
+                    // Stopped and started again by each accept, so an amplifier that never answers
+                    // ends the update with an error.
+                    dispatcherUpdateTimer.Start();
                     if (usb.Ready() && ActiveDevice != null)
                     {
                         if (usb.Ready())
@@ -429,6 +432,8 @@ namespace SelbeRia
         {
             usb.Close();
             StopTimer();
+            // The amplifier is gone, so a later Load or Store runs the whole handshake again.
+            if (ActiveDevice != null) { ActiveDevice.IsConnected = false; }
             CheckConnection();
         }
 

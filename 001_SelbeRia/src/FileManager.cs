@@ -2,6 +2,7 @@ using System;
 using System.Windows;
 using System.IO;
 using Microsoft.Win32;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using SollaRa.Audio.Components;
 using SollaRa.Audio.Components.ViewModels;
@@ -120,7 +121,7 @@ namespace SelbeRia
 
         public List<object> DeserializeProject()
         {
-            BinaryFormatter formatter = new BinaryFormatter();
+            BinaryFormatter formatter = new BinaryFormatter { Binder = new FileTypeBinder() };
             OpenFileDialog openFileDialog = new OpenFileDialog();
             List<object> output = new List<object>();
 
@@ -145,7 +146,7 @@ namespace SelbeRia
 
         public object DeserializeAmplifier()
         {
-            BinaryFormatter formatter = new BinaryFormatter();
+            BinaryFormatter formatter = new BinaryFormatter { Binder = new FileTypeBinder() };
             OpenFileDialog openFileDialog = new OpenFileDialog();
             object output = null;
 
@@ -170,7 +171,7 @@ namespace SelbeRia
 
         public InputPresetViewModel DeserializeInputPreset()
         {
-            BinaryFormatter formatter = new BinaryFormatter();
+            BinaryFormatter formatter = new BinaryFormatter { Binder = new FileTypeBinder() };
             OpenFileDialog openFileDialog = new OpenFileDialog();
             PresetParam[] output = null;
         
@@ -194,6 +195,7 @@ namespace SelbeRia
 
             int start = openFileDialog.FileName.LastIndexOf(@"\")+1;
             int end = openFileDialog.FileName.LastIndexOf("."); 
+            if (end < start) { end = openFileDialog.FileName.Length; } // no extension to keep
             int lenght = openFileDialog.FileName.Length - start;
             int endLenght = openFileDialog.FileName.Length - end;
             char[] temp = new char[lenght];
@@ -210,7 +212,7 @@ namespace SelbeRia
 
         public OutputPresetViewModel DeserializeOutputPreset(IAmplifier amplifier)
         {
-            BinaryFormatter formatter = new BinaryFormatter();
+            BinaryFormatter formatter = new BinaryFormatter { Binder = new FileTypeBinder() };
             OpenFileDialog openFileDialog = new OpenFileDialog();
             PresetParam[] output = null;
 
@@ -233,6 +235,7 @@ namespace SelbeRia
 
             int start = openFileDialog.FileName.LastIndexOf(@"\")+1;
             int end = openFileDialog.FileName.LastIndexOf(".");
+            if (end < start) { end = openFileDialog.FileName.Length; } // no extension to keep
             int lenght = openFileDialog.FileName.Length - start;
             int endLenght = openFileDialog.FileName.Length - end;
             char[] temp = new char[lenght];
@@ -475,6 +478,36 @@ namespace SelbeRia
             { output = null; }
 
             return output;
+        }
+
+        /// <summary>
+        /// Lets the formatter build only the types that the program's own files hold; a file that
+        /// names any other type fails to read and is reported as unsupported.
+        /// </summary>
+        private class FileTypeBinder : SerializationBinder
+        {
+            private static readonly Type[] FileTypes =
+            {
+                typeof(List<object>), typeof(TA), typeof(List<Matrix>), typeof(Matrix), typeof(InputChannel),
+                typeof(OutputChannel), typeof(InputPreset), typeof(OutputPreset), typeof(EQ), typeof(Limiter),
+                typeof(InputPriority), typeof(PresetParam), typeof(ModelType), typeof(FilterState),
+                typeof(PriorityState), typeof(InputChannelType), typeof(ParamType), typeof(SubParamType)
+            };
+
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                Type type = Type.GetType(typeName + ", " + assemblyName);
+                Type element = type;
+                while (element != null && element.IsArray)
+                {
+                    element = element.GetElementType();
+                }
+                if (element == null || Array.IndexOf(FileTypes, element) < 0)
+                {
+                    throw new SerializationException("Unsupported type " + typeName);
+                }
+                return type;
+            }
         }
     }
 }

@@ -249,7 +249,6 @@ namespace SelbeRia
                 }
             }
 
-            IsChanged = false;
             Presets = fm.DeserializeProject();
 
             // An empty result leaves the current project in place.
@@ -261,10 +260,11 @@ namespace SelbeRia
                     // means the stored presets carry no priority settings, so every one is rebuilt
                     // with the default priority.
                     TA ta = (TA)Presets[0];
-                    // Items is cleared before rebuilding. If a cast or constructor throws, the
-                    // empty catch leaves Items holding only the presets added so far, and nothing
-                    // is activated.
+                    // Items is cleared before rebuilding, and only then are its changes gone. If a
+                    // cast or constructor throws, Items holds only the presets added so far, nothing
+                    // is activated, and the file is reported as unsupported.
                     Items.Clear();
+                    IsChanged = false;
 
                     if (ta.InPriority == null)
                     {
@@ -311,7 +311,10 @@ namespace SelbeRia
                    
                     ActivateItemAsync(Items[0]);
                 }
-                catch { }
+                catch
+                {
+                    MessageBox.Show("Unsupported file!", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                }
             }
         }
 

@@ -133,20 +133,25 @@ namespace SelbeRia
                            
                            
                             stream = webResponse.GetResponseStream();
-                            Buffer = new byte[webResponse.ContentLength];
+                            // The length may be unknown (-1), so the bytes are gathered as they come.
+                            MemoryStream received = new MemoryStream();
                             bytes_read = 0;
                             byte[] tmpBuffer = new byte[1024];
                             count = 0;
                             do
                             {
                                 bytes_read = stream.Read(tmpBuffer, 0, tmpBuffer.Length);
-                                for (int i = 0; i < bytes_read; i++)
-                                {
-                                    Buffer[count + i] = tmpBuffer[i];
-                                }
+                                received.Write(tmpBuffer, 0, bytes_read);
                                 count += bytes_read;
                             }
                             while (bytes_read > 0);
+                            // A download cut short of its announced length is no firmware to offer.
+                            if (webResponse.ContentLength >= 0 && count != webResponse.ContentLength)
+                            {
+                                throw new IOException("Incomplete firmware download");
+                            }
+                            Buffer = received.ToArray();
+                            webResponse.Close();
                         }
                     }
                 }

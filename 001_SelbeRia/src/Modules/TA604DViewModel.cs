@@ -187,8 +187,8 @@ namespace SelbeRia.Modules
                 _amp_name = value;
 
                 // Makes ScanDataChanged send an INFO packet before anything else. SetDataInfo
-                // applies received names through this setter, so a name from the device raises the
-                // flag too.
+                // applies received names through this setter and clears the flag again, so a name
+                // from the device is not sent back.
                 _isAmpNameChanged = true;
 
                 OnNameChanged();
@@ -566,7 +566,7 @@ namespace SelbeRia.Modules
         /// Moving focus and then clearing keyboard focus makes the TextBox lose focus. That commits
         /// a Text binding that uses WPF's default LostFocus trigger.
         /// </summary>
-        private void OnEnterCommand(object sender, ExecutedRoutedEventArgs e)
+        private static void OnEnterCommand(object sender, ExecutedRoutedEventArgs e)
         {
             TextBox tb = sender as TextBox;
             if (tb != null)
@@ -579,8 +579,9 @@ namespace SelbeRia.Modules
 
         private void InitializeCommands()
         {
-            // EnterCommand is static. Each instance creates a new RoutedCommand and registers
-            // another class binding for every TextBox, and EnterCommand holds the latest one.
+            // EnterCommand is static, and so is its class binding for every TextBox: the first
+            // instance creates both, and later ones keep them.
+            if (EnterCommand != null) { return; }
             EnterCommand = new RoutedCommand("EnterCommand", typeof(TA604DViewModel));
             CommandManager.RegisterClassCommandBinding(typeof(TextBox),
                         new CommandBinding(EnterCommand, OnEnterCommand));
@@ -810,11 +811,14 @@ namespace SelbeRia.Modules
         }
 
         /// <summary>
-        /// Unlike ParamChanged, this does not check _IsDataLoad.
+        /// Like ParamChanged, names applied from the device do not mark the amplifier as edited.
         /// </summary>
         void OnNameChanged()
         {
-            IsChanged = true;
+            if (!_IsDataLoad)
+            {
+                IsChanged = true;
+            }
         }
 
         protected void OnAmplifierSelectionChanged(bool oldValue, bool newValue)
@@ -889,10 +893,10 @@ namespace SelbeRia.Modules
             if (type == AmplifierParamType.INFO)
             {
                 byte[] name = new byte[20];
-                // Shorter names are zero-padded to 20 bytes. A name longer than 20 characters
-                // makes Array.Copy throw. ASCII gives one byte per character and turns non-ASCII
-                // characters into '?'. The packet is type, model, version and name: 23 bytes.
-                Array.Copy(Encoding.ASCII.GetBytes(Amp_Name), name, Amp_Name.Length);
+                // Shorter names are zero-padded to 20 bytes, and a longer one is cut to its first
+                // 20 characters. ASCII turns non-ASCII characters into '?'. The packet is type,
+                // model, version and name: 23 bytes.
+                Encoding.ASCII.GetBytes(Amp_Name, 0, Math.Min(Amp_Name.Length, name.Length), name, 0);
 
                 data.Add((byte)type);
                 data.Add((byte)Amp_Model);
@@ -903,8 +907,8 @@ namespace SelbeRia.Modules
             }
             else if (type == AmplifierParamType.STRINGINFO)
             {
-                // Each channel name gets 9 zero-padded bytes, and one longer than 9 characters
-                // makes Array.Copy throw. The packet is 1 + 6 × 9 = 55 bytes.
+                // Each channel name gets 9 zero-padded bytes, and one longer than 9 characters is
+                // cut to 9. The packet is 1 + 6 × 9 = 55 bytes.
                 int len = 9;
 
                 byte[] in1_name = new byte[len];
@@ -914,12 +918,12 @@ namespace SelbeRia.Modules
                 byte[] out3_name = new byte[len];
                 byte[] out4_name = new byte[len];
 
-                Array.Copy(Encoding.ASCII.GetBytes(In1_Name), in1_name, In1_Name.Length);
-                Array.Copy(Encoding.ASCII.GetBytes(In2_Name), in2_name, In2_Name.Length);
-                Array.Copy(Encoding.ASCII.GetBytes(Out1_Name), out1_name, Out1_Name.Length);
-                Array.Copy(Encoding.ASCII.GetBytes(Out2_Name), out2_name, Out2_Name.Length);
-                Array.Copy(Encoding.ASCII.GetBytes(Out3_Name), out3_name, Out3_Name.Length);
-                Array.Copy(Encoding.ASCII.GetBytes(Out4_Name), out4_name, Out4_Name.Length);
+                Encoding.ASCII.GetBytes(In1_Name, 0, Math.Min(In1_Name.Length, in1_name.Length), in1_name, 0);
+                Encoding.ASCII.GetBytes(In2_Name, 0, Math.Min(In2_Name.Length, in2_name.Length), in2_name, 0);
+                Encoding.ASCII.GetBytes(Out1_Name, 0, Math.Min(Out1_Name.Length, out1_name.Length), out1_name, 0);
+                Encoding.ASCII.GetBytes(Out2_Name, 0, Math.Min(Out2_Name.Length, out2_name.Length), out2_name, 0);
+                Encoding.ASCII.GetBytes(Out3_Name, 0, Math.Min(Out3_Name.Length, out3_name.Length), out3_name, 0);
+                Encoding.ASCII.GetBytes(Out4_Name, 0, Math.Min(Out4_Name.Length, out4_name.Length), out4_name, 0);
 
 
                 data.Add((byte)type);
@@ -949,8 +953,8 @@ namespace SelbeRia.Modules
             List<Byte> data = new List<Byte>();
             byte[] name = new byte[20];
 
-            // The preset name is padded to 20 bytes like the amp name, and a longer name throws.
-            Array.Copy(Encoding.ASCII.GetBytes(channel.CurrentPreset.Name), name, channel.CurrentPreset.Name.Length);
+            // The preset name is padded or cut to 20 bytes like the amp name.
+            Encoding.ASCII.GetBytes(channel.CurrentPreset.Name, 0, Math.Min(channel.CurrentPreset.Name.Length, name.Length), name, 0);
 
 
             // This order must match SetDataChanged(IInputChannel, ...): type, select, name, then
@@ -1012,7 +1016,7 @@ namespace SelbeRia.Modules
 
             byte[] name = new byte[20];
 
-            Array.Copy(Encoding.ASCII.GetBytes(channel.CurrentPreset.Name), name, channel.CurrentPreset.Name.Length);
+            Encoding.ASCII.GetBytes(channel.CurrentPreset.Name, 0, Math.Min(channel.CurrentPreset.Name.Length, name.Length), name, 0);
 
 
             // Order: type, select, name, delay, limiter, EQ1 to EQ4, preset limiter.
@@ -1060,7 +1064,7 @@ namespace SelbeRia.Modules
         {
 
             // While this is set, ParamChanged ignores child change events, so values applied from
-            // the device do not mark the amplifier as edited. Name setters do not check it.
+            // the device do not mark the amplifier as edited. OnNameChanged checks it too.
             _IsDataLoad = true;
 
             switch (type)
@@ -1118,9 +1122,10 @@ namespace SelbeRia.Modules
             Array.Copy(data, length, name, 0, namelen);
             
             Amp_Version = version;
-            // Strips the zero padding, and every other NUL as well, not just trailing ones. Going
-            // through the setter sets _isAmpNameChanged and IsChanged.
+            // Strips the zero padding, and every other NUL as well, not just trailing ones. The
+            // setter's flag is cleared, since the device already holds this name.
             Amp_Name = Encoding.ASCII.GetString(name).Replace("\0", "");
+            _isAmpNameChanged = false;
         }
 
         /// <summary>
@@ -1149,13 +1154,14 @@ namespace SelbeRia.Modules
             Array.Copy(data, length, out3_name, 0, len); length += len;
             Array.Copy(data, length, out4_name, 0, len); length += len;
 
-            // Each setter sets _isChNameChanged and IsChanged.
+            // Each setter sets _isChNameChanged, cleared below, since the device holds these names.
             In1_Name = Encoding.ASCII.GetString(in1_name).Replace("\0", "");
             In2_Name = Encoding.ASCII.GetString(in2_name).Replace("\0", "");
             Out1_Name = Encoding.ASCII.GetString(out1_name).Replace("\0", "");
             Out2_Name = Encoding.ASCII.GetString(out2_name).Replace("\0", "");
             Out3_Name = Encoding.ASCII.GetString(out3_name).Replace("\0", "");
             Out4_Name = Encoding.ASCII.GetString(out4_name).Replace("\0", "");
+            _isChNameChanged = false;
 
         }
 

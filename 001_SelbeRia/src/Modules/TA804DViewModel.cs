@@ -864,11 +864,14 @@ namespace SelbeRia.Modules
         }
         /// <summary>
         /// Any name edit marks the amplifier changed, in addition to the name-specific flags that
-        /// ScanDataChanged reads.
+        /// ScanDataChanged reads; a name applied from a device reply does not.
         /// </summary>
         private void OnNameChanged()
         {
-            this.IsChanged = true;
+            if (_IsDataLoad == false)
+            {
+                this.IsChanged = true;
+            }
         }
         protected void OnAmplifierSelectionChanged(Boolean oldValue, Boolean newValue)
         {
@@ -940,9 +943,9 @@ namespace SelbeRia.Modules
             if (type == AmplifierParamType.INFO)
             {
                 byte[] temp = new byte[20];
-                // The name is zero-padded to 20 bytes. A name longer than 20 characters makes
-                // Array.Copy throw, so 20 is the limit.
-                Array.Copy(Encoding.ASCII.GetBytes(this.Amp_Name), temp, Amp_Name.Length);
+                // The name is zero-padded to 20 bytes. A name longer than 20 characters is cut to
+                // 20, the field's size.
+                Encoding.ASCII.GetBytes(this.Amp_Name, 0, Math.Min(this.Amp_Name.Length, temp.Length), temp, 0);
                 data.Add((byte)type);
                 data.Add((byte)Amp_Model);
                 data.Add((byte)Amp_Version);
@@ -952,8 +955,8 @@ namespace SelbeRia.Modules
             }
             else if (type == AmplifierParamType.STRINGINFO)
             {
-                // Each name is limited to 9 characters, and a longer one makes Array.Copy throw.
-                // Shorter names are zero-padded.
+                // Each name is limited to 9 characters, and a longer one is cut to 9. Shorter names
+                // are zero-padded.
                 int len = 9;
                 byte[] name1 = new byte[len];
                 byte[] name2 = new byte[len];
@@ -962,12 +965,12 @@ namespace SelbeRia.Modules
                 byte[] out3 = new byte[len];
                 byte[] out4 = new byte[len];
 
-                Array.Copy(Encoding.ASCII.GetBytes(this.In1_Name), name1, In1_Name.Length);
-                Array.Copy(Encoding.ASCII.GetBytes(this.In2_Name), name2, In2_Name.Length);
-                Array.Copy(Encoding.ASCII.GetBytes(this.Out1_Name), out1, Out1_Name.Length);
-                Array.Copy(Encoding.ASCII.GetBytes(this.Out2_Name), out2, Out2_Name.Length);
-                Array.Copy(Encoding.ASCII.GetBytes(this.Out3_Name), out3, Out3_Name.Length);
-                Array.Copy(Encoding.ASCII.GetBytes(this.Out4_Name), out4, Out4_Name.Length);
+                Encoding.ASCII.GetBytes(this.In1_Name, 0, Math.Min(this.In1_Name.Length, name1.Length), name1, 0);
+                Encoding.ASCII.GetBytes(this.In2_Name, 0, Math.Min(this.In2_Name.Length, name2.Length), name2, 0);
+                Encoding.ASCII.GetBytes(this.Out1_Name, 0, Math.Min(this.Out1_Name.Length, out1.Length), out1, 0);
+                Encoding.ASCII.GetBytes(this.Out2_Name, 0, Math.Min(this.Out2_Name.Length, out2.Length), out2, 0);
+                Encoding.ASCII.GetBytes(this.Out3_Name, 0, Math.Min(this.Out3_Name.Length, out3.Length), out3, 0);
+                Encoding.ASCII.GetBytes(this.Out4_Name, 0, Math.Min(this.Out4_Name.Length, out4.Length), out4, 0);
 
                 data.Add((byte)type);
                 data.AddRange(name1);
@@ -982,15 +985,15 @@ namespace SelbeRia.Modules
             return data.ToArray();
         }
         /// <summary>
-        /// Input channel packet: type, preset index, CurrentPreset name zero-padded to 20 bytes (at
-        /// most 20 characters), then EQ1 to EQ5. Clearing the channel flag lets ScanDataChanged
+        /// Input channel packet: type, preset index, CurrentPreset name zero-padded or cut to 20
+        /// bytes, then EQ1 to EQ5. Clearing the channel flag lets ScanDataChanged
         /// move on to the next source.
         /// </summary>
         public byte[] GetDataChanged(AmplifierParamType type, IInputChannel channel)
         {
             List<Byte> data = new List<byte>();
             byte[] temp = new byte[20];
-            Array.Copy(Encoding.ASCII.GetBytes(channel.CurrentPreset.Name), temp, channel.CurrentPreset.Name.Length);
+            Encoding.ASCII.GetBytes(channel.CurrentPreset.Name, 0, Math.Min(channel.CurrentPreset.Name.Length, temp.Length), temp, 0);
 
             data.Add((byte)type);
             data.Add((byte)channel.SelectedPreset);
@@ -1032,7 +1035,7 @@ namespace SelbeRia.Modules
         {
             List<Byte> data = new List<byte>();
             byte[] temp = new byte[20];
-            Array.Copy(Encoding.ASCII.GetBytes(channel.CurrentPreset.Name), temp, channel.CurrentPreset.Name.Length);
+            Encoding.ASCII.GetBytes(channel.CurrentPreset.Name, 0, Math.Min(channel.CurrentPreset.Name.Length, temp.Length), temp, 0);
 
             data.Add((byte)type);
             data.Add((byte)channel.SelectedPreset);
@@ -1061,9 +1064,8 @@ namespace SelbeRia.Modules
 
         /// <summary>
         /// data[0] holds the type byte, and every parser below starts reading at offset 1.
-        /// _IsDataLoad is consulted only by ParamChanged, so while a reply is applied, child change
-        /// events do not mark the amplifier as changed. The name setters call OnNameChanged
-        /// directly and do not read it.
+        /// _IsDataLoad is consulted by ParamChanged and OnNameChanged, so while a reply is applied,
+        /// child change events and received names do not mark the amplifier as changed.
         /// </summary>
         public void SetDataChanged(AmplifierParamType type, byte[] data)
         {
@@ -1131,8 +1133,10 @@ namespace SelbeRia.Modules
             Array.Copy(data, pos, name, 0, len_name);
 
             Amp_Version = version;
-            // Removes the zero padding, along with any zero byte inside the name.
+            // Removes the zero padding, along with any zero byte inside the name. The device
+            // already holds this name, so it is not queued to be sent back.
             Amp_Name = Encoding.ASCII.GetString(name).Replace("\0", "");
+            _isAmpNameChanged = false;
 
         }
 
@@ -1173,6 +1177,7 @@ namespace SelbeRia.Modules
             Out2_Name = Encoding.ASCII.GetString(out2).Replace("\0", "");
             Out3_Name = Encoding.ASCII.GetString(out3).Replace("\0", "");
             Out4_Name = Encoding.ASCII.GetString(out4).Replace("\0", "");
+            _isChNameChanged = false;
         }
 
         /// <summary>
@@ -1431,7 +1436,7 @@ namespace SelbeRia.Modules
         /// Moving focus out of the TextBox commits bindings that update on focus loss, and then
         /// keyboard focus is dropped entirely.
         /// </summary>
-        private void OnEnterCommand(object sender, ExecutedRoutedEventArgs e)
+        private static void OnEnterCommand(object sender, ExecutedRoutedEventArgs e)
         {
             TextBox textBox = sender as TextBox;
             if (textBox != null)
@@ -1443,10 +1448,11 @@ namespace SelbeRia.Modules
         }
         /// <summary>
         /// A class binding applies to every TextBox in the application, not only to those in this
-        /// view.
+        /// view, so it is registered once, by the first instance.
         /// </summary>
         private void InitializeCommands()
         {
+            if (EnterCommand != null) { return; }
             EnterCommand = new RoutedCommand("EnterCommand", typeof(TA804DViewModel));
 
             CommandManager.RegisterClassCommandBinding(
