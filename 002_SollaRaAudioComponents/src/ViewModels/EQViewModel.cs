@@ -121,15 +121,13 @@ namespace SollaRa.Audio.Components.ViewModels
         {
             get => _boost; set
             {
-                // The equality test runs before clamping, so it compares against the raw,
-                // unclamped input.
+                // Clamps into [-12, 12] before the equality test and any event, so a value clamped
+                // to the current one changes nothing and handlers only ever receive the limited value.
+                CheckBoostValidity(value, out value);
                 if (_boost == value)
                 {
                     return;
                 }
-                // Clamps into [-12, 12] before any event, so handlers only ever receive the
-                // limited value.
-                CheckBoostValidity(value, out value);
                 OnBoostChanged(_boost, value);
                 _boost = value;
                 OnEQChanged(_isChanged, true);
@@ -142,12 +140,12 @@ namespace SollaRa.Audio.Components.ViewModels
         {
             get => _q; set
             {
+                // Clamps into [0.3, 10] before the equality test. At 10, the packed byte holds 100.
+                CheckQValidity(value, out value);
                 if (_q == value)
                 {
                     return;
                 }
-                // Clamps into [0.3, 10]. At 10, the packed byte holds 100.
-                CheckQValidity(value, out value);
                 OnQChanged(_q, value);
                 _q = value;
                 OnEQChanged(_isChanged, true);
@@ -245,10 +243,8 @@ namespace SollaRa.Audio.Components.ViewModels
         {
             State = (FilterState)(data[0]);
             Type = data[1];
-            // Freq is written in two steps, so its events fire for the high byte alone and then
-            // again for the combined value.
-            Freq = data[2] << 8;
-            Freq = Freq | data[3];
+            // Freq is written once, from both bytes, so its events see only the combined value.
+            Freq = (data[2] << 8) | data[3];
             // The cast to short restores the sign. FF DD becomes -35, which gives a boost of -3.5.
             short boostShort = (short)((data[4] << 8) | data[5]);
             Boost = boostShort / MAX_Q;

@@ -809,7 +809,8 @@ namespace SollaRa.Audio.Components.ViewModels
                         cpx = new Complex(hpNum/hpDen, hpNumRe/hpDen);
                         break;
                     case 0:
-                        cpx = new Complex(1 / Math.Sqrt(1 + Math.Pow(omega, 4)) + boost, 0);
+                        // G² is the boost as a linear gain, as the magnitude here is linear.
+                        cpx = new Complex(1 / Math.Sqrt(1 + Math.Pow(omega, 4)) * G * G, 0);
                         break;
                     case (int)FilterType.L_BT12: // L_BT12
                         // Damping is fixed at √2, so the magnitude at omega = 1 is 0.707, about -3

@@ -194,14 +194,14 @@ namespace SollaRa.Audio.Components.ViewModels
         #region METHODS
 
         /// <summary>
-        /// Falls back to the custom slot when the index is past the end of the library or the names
-        /// differ; only Name is compared. Example: with three presets, selection 5 gives index 3,
-        /// which resets the selection to 0. The || short-circuit keeps the indexer from running
-        /// past the end.
+        /// Falls back to the custom slot when the index is outside the library or the names differ;
+        /// only Name is compared. Example: with three presets, selection 5 gives index 3, and
+        /// selection -1 gives -3, which reset the selection to 0. The || short-circuit keeps the
+        /// indexer from running outside the list.
         /// </summary>
         protected void CheckPresetValidity(IInputPreset preset)
 		{
-			if (m_selectedPreset - 2 >= m_presetlib.Count || preset.Name != m_presetlib[m_selectedPreset - 2].Name)
+			if (m_selectedPreset - 2 < 0 || m_selectedPreset - 2 >= m_presetlib.Count || preset.Name != m_presetlib[m_selectedPreset - 2].Name)
 			{
 				m_selectedPreset = 0;
 				m_custompreset = preset;

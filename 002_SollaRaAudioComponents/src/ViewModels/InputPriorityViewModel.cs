@@ -95,11 +95,10 @@ namespace SollaRa.Audio.Components.ViewModels
 			get { return _trigger; }
 			set
 			{
+				// Check validity, so a value clamped to the current one changes nothing
+				CheckTriggerValidity(value, out value);
 				if (_trigger == value)
 					return;
-
-				// Check validity
-				CheckTriggerValidity(value, out value);
                 OnTriggerChanged(_trigger, value);
 
                 _trigger = value;
@@ -115,11 +114,10 @@ namespace SollaRa.Audio.Components.ViewModels
 			get { return _overrun; }
 			set
 			{
+				// Check validity, so a value clamped to the current one changes nothing
+				CheckOverrunValidity(value, out value);
 				if (_overrun == value)
 					return;
-
-				// Check validity
-				CheckOverrunValidity(value, out value);
                 OnOverrunChanged(_overrun, value);
 
                 _overrun = value;
@@ -135,11 +133,10 @@ namespace SollaRa.Audio.Components.ViewModels
 			get { return _release; }
 			set
 			{
+				// Check validity, so a value clamped to the current one changes nothing
+				CheckReleaseValidity(value, out value);
 				if (_release == value)
 					return;
-
-				// Check validity
-				CheckReleaseValidity(value, out value);
                 OnReleaseChanged(_release, value);
 
                 _release = value;
@@ -155,11 +152,10 @@ namespace SollaRa.Audio.Components.ViewModels
 			get { return _gain; }
 			set
 			{
+				// Check validity, so a value clamped to the current one changes nothing
+				CheckGainValidity(value, out value);
 				if (_gain == value)
 					return;
-
-				// Check validity
-				CheckGainValidity(value, out value);
                 OnGainChanged(_gain, value);
 
                 _gain = value;

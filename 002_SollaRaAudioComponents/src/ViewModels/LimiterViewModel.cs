@@ -147,6 +147,8 @@ namespace SollaRa.Audio.Components.ViewModels
         {
             _voltage = voltage;
             _impedance = impedance;
+            NotifyOfPropertyChange(() => Voltage);
+            NotifyOfPropertyChange(() => Impedance);
             CalculatePower();
         }
 
@@ -237,15 +239,15 @@ namespace SollaRa.Audio.Components.ViewModels
         }
 
         /// <summary>
-        /// Needs at least 4 bytes. Voltage is set first and checked against the old impedance; the
-        /// Impedance setter may then adjust voltage or power.
+        /// Needs at least 4 bytes. Impedance is set first, so the voltage is checked against the
+        /// impedance it was sent with, not the one it replaces.
         /// </summary>
         public void SetDataByte(byte[] data)
         {
             Int16 tempVolt = (Int16)((data[0] << 8) | data[1]);
             Int16 tempImpedance = (Int16)((data[2] << 8) | data[3]);
-            Voltage = tempVolt / 10.0;
             Impedance = tempImpedance / 10.0;
+            Voltage = tempVolt / 10.0;
         }
 
         public object Clone()

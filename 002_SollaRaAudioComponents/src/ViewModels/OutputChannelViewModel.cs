@@ -69,15 +69,13 @@ namespace SollaRa.Audio.Components.ViewModels
         {
             get { return m_delay; }
             set {
-                // The comparison runs before clamping. Setting 10 while already at 8.75 still
-                // passes, clamps to 8.75 and raises DelayChanged with equal old and new values.
+                // Clamps to 0–8.75 ms before the comparison, so setting 10 while already at 8.75
+                // changes nothing.
+                CheckDelayValidity(value, out value);
                 if (m_delay == value)
                 {
                     return;
                 }
-
-                // Clamps to 0–8.75 ms.
-                CheckDelayValidity(value, out value);
 
                 double oldValue = m_delay;
                 m_delay = value;
@@ -104,11 +102,11 @@ namespace SollaRa.Audio.Components.ViewModels
         {
             get { return m_limiter; }
             set {
+                CheckLimiterValidity(value, out value);
                 if (m_limiter == value)
                 {
                     return;
                 }
-                CheckLimiterValidity(value, out value);
 
                 double oldValue = m_limiter;
                 m_limiter = value;
@@ -309,10 +307,10 @@ namespace SollaRa.Audio.Components.ViewModels
 
         protected void CheckPresetValidity(IOutputPreset preset)
         {
-            // Uses index SelectedPreset - 2, so 3 maps to PresetLib[1]. The Count test runs first,
-            // so an index past the end never reaches the indexer. On a mismatch the channel falls
-            // back to custom with this preset.
-            if (m_selectedPreset - 2 >= m_presetlib.Count || preset.Name != m_presetlib[m_selectedPreset - 2].Name)
+            // Uses index SelectedPreset - 2, so 3 maps to PresetLib[1]. The range tests run first,
+            // so an index outside the list never reaches the indexer. On a mismatch the channel
+            // falls back to custom with this preset.
+            if (m_selectedPreset - 2 < 0 || m_selectedPreset - 2 >= m_presetlib.Count || preset.Name != m_presetlib[m_selectedPreset - 2].Name)
             {
                 m_selectedPreset = 0;
                 m_custompreset = preset;

@@ -89,15 +89,17 @@ namespace SollaRa.Audio.Components.ViewModels
 
         #region Public Methods
         /// <summary>
-        /// Writes the fields directly with no clamping. The change test compares against oldValue,
-        /// which only this method updates, so it measures the change since its own previous call.
-        /// New ValueMax and ValueMin values send no UI notification.
+        /// Writes the fields directly with no clamping. The change test compares against the value
+        /// held before this call, however it was set.
         /// </summary>
         public  void SetVolumeParamter(double value, double max, double min)
         {
+            oldValue = _Value;
             _Value = value;
             _ValueMax = max;
             _ValueMin = min;
+            NotifyOfPropertyChange(() => ValueMax);
+            NotifyOfPropertyChange(() => ValueMin);
             if(_Value != oldValue)
             {
                 OnValueChanged(oldValue, _Value);
