@@ -126,9 +126,12 @@ namespace UIControl
         public override void OnApplyTemplate()
         {
             // Empties the old template's combo before its field is replaced, so an earlier
-            // template does not keep stale items.
+            // template does not keep stale items. Its handler and binding go first, so that the
+            // emptied combo's index -1 reaches neither the presets nor the channel.
             if (m_Preset != null)
             {
+                m_Preset.SelectionChanged -= preset_SelectionChanged;
+                BindingOperations.ClearBinding(m_Preset, ComboBox.SelectedIndexProperty);
                 m_Preset.Items.Clear();
             }
             m_Preset = Template.FindName("PART_PRESET", this) as ComboBox;
@@ -151,11 +154,15 @@ namespace UIControl
             }
 
             // Set before SelectionChanged is hooked in the Loaded handler, so restoring the saved
-            // index does not run preset_SelectionChanged or mark the channel changed.
-            m_Preset.SelectedIndex = InputChannel.SelectedPreset;
+            // index does not run preset_SelectionChanged or mark the channel changed. A channel
+            // bound later reaches the combo through the binding below.
+            if (InputChannel != null) { m_Preset.SelectedIndex = InputChannel.SelectedPreset; }
             // Bound two-way once the items are there, so that the combo and the channel agree.
             m_Preset.SetBinding(ComboBox.SelectedIndexProperty, new Binding("InputChannel.SelectedPreset") { Source = this, Mode = BindingMode.TwoWay });
 
+            // Removed first, so that a template applied again does not hook them twice.
+            Loaded -= InputChannelsController_Loaded;
+            Unloaded -= InputChannelsController_UnLoaded;
             Loaded += InputChannelsController_Loaded;
             Unloaded += InputChannelsController_UnLoaded;
         }
@@ -255,9 +262,9 @@ namespace UIControl
                 InputChannel.SelectedPreset = 0;
             if (InputChannel.SelectedPreset == 0) //Custom
             {
-                // Custom and file presets are assigned here without cloning, so edits write
-                // straight into CustomPreset or FilePreset. Library entries below are cloned, so
-                // PresetLib stays unchanged.
+                // The custom preset is assigned here without cloning, so edits write straight into
+                // CustomPreset. File and library presets below are cloned, so FilePreset and
+                // PresetLib stay unchanged.
                 InputChannel.CurrentPreset = InputChannel.CustomPreset;
 
                 m_ButtonSave.Visibility = Visibility.Visible;
@@ -274,7 +281,7 @@ namespace UIControl
                 m_PresetName.ToolTip = null;
                 if (InputChannel.FilePreset != null)
                 {
-                    InputChannel.CurrentPreset = InputChannel.FilePreset;
+                    InputChannel.CurrentPreset = InputChannel.FilePreset.Clone();
                     m_PresetName.Text = InputChannel.FilePreset.Name;
                     m_PresetName.ToolTip = InputChannel.FilePreset.Name;
                 }

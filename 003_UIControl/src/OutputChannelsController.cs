@@ -67,6 +67,8 @@ namespace UIControl
         {
             if (m_Preset != null)
             {
+                m_Preset.SelectionChanged -= preset_SelectionChanged;
+                BindingOperations.ClearBinding(m_Preset, ComboBox.SelectedIndexProperty);
                 m_Preset.Items.Clear();
             }
             m_Preset = Template.FindName("PART_PRESET", this) as ComboBox;
@@ -80,9 +82,11 @@ namespace UIControl
             m_Preset.Items.Add("Load file");
             m_Preset.Items.Add("Flat");
 
-            m_Preset.SelectedIndex = OutputChannel.SelectedPreset;
+            if (OutputChannel != null) { m_Preset.SelectedIndex = OutputChannel.SelectedPreset; }
             m_Preset.SetBinding(ComboBox.SelectedIndexProperty, new Binding("OutputChannel.SelectedPreset") { Source = this, Mode = BindingMode.TwoWay });
 
+            Loaded -= OutputChannelsController_Loaded;
+            Unloaded -= OutputChannelsController_UnLoaded;
             Loaded += OutputChannelsController_Loaded;
             Unloaded += OutputChannelsController_UnLoaded;
         }
@@ -190,7 +194,7 @@ namespace UIControl
             {
                 if (OutputChannel.FilePreset != null)
                 {
-                    OutputChannel.CurrentPreset = OutputChannel.FilePreset;
+                    OutputChannel.CurrentPreset = OutputChannel.FilePreset.Clone();
                 }
             }
             else
