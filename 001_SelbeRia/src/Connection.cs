@@ -19,12 +19,12 @@ namespace SelbeRia
         private DispatcherTimer dispatcherTimer = null;
         private DispatcherTimer dispatcherUpdateTimer = null;
         private DispatcherTimer errorTimer = null;
-        private List<byte[]> usbResieveAllData = new List<byte[]>();
+        private List<byte[]> usbReceiveAllData = new List<byte[]>();
 
 
         private const byte USB_ReportLength = 63;
-        private byte[] usb_TxBufer = new byte[USB_ReportLength];
-        private byte[] usb_RxBufer = new byte[USB_ReportLength];
+        private byte[] usb_TxBuffer = new byte[USB_ReportLength];
+        private byte[] usb_RxBuffer = new byte[USB_ReportLength];
         string Manufacturer;
         string DevName;
 
@@ -81,7 +81,7 @@ namespace SelbeRia
             usb.VendorId = 0x0483;
             //Connect usb event handlers
             usb.OnSpecifiedDeviceArrived += new EventHandler(usb_OnSpecifiedDeviceArrived);
-            usb.OnSpecifiedDeviceRemoved += new EventHandler(usb_OnSpeciviedDeviceRemoved);
+            usb.OnSpecifiedDeviceRemoved += new EventHandler(usb_OnSpecifiedDeviceRemoved);
             usb.OnDataRecieved += new DataRecievedEventHandler(usb_OnDataRecieved);
 
             usb.Open(true);
@@ -91,7 +91,7 @@ namespace SelbeRia
             dispatcherUpdateTimer = new DispatcherTimer();
             dispatcherTimer.Tick += new EventHandler(DispatcherTimer_Tick);
             errorTimer.Tick += new EventHandler(ErrorTimer_Tick);
-            dispatcherUpdateTimer.Tick += new EventHandler(dispatcherTimer_Tick);
+            dispatcherUpdateTimer.Tick += new EventHandler(DispatcherUpdateTimer_Tick);
         }
 
         public void CheckConnection()
@@ -146,7 +146,7 @@ namespace SelbeRia
             {
                 DeviceInitProcess = true;
                 DeviceInitState = AmplifierParamType.NO;
-                usbResieveAllData = new List<byte[]>();
+                usbReceiveAllData = new List<byte[]>();
                 StartErrorTimer();
             }
         }
@@ -307,18 +307,18 @@ namespace SelbeRia
             }
         }
 
-        #region Resieve Data
+        #region Receive Data
         private void usb_OnDataRecieved(object sender, DataRecievedEventArgs args)
         {
             PackageType packageType = PackageType.USB_NULL;
-            if (args.data[0] == (byte)0x04)
+            if (args.data[0] == 0x04)
             {
                 packageType = (PackageType)args.data[1];
                 if (packageType == PackageType.USB_DATA)
                 {
-                    byte[] dataResieve = new byte[UpdatePacketSize];
-                    Array.Copy(args.data, 4, dataResieve, 0, dataResieve.Length);
-                    usbResieveAllData.Add(dataResieve);
+                    byte[] dataReceive = new byte[UpdatePacketSize];
+                    Array.Copy(args.data, 4, dataReceive, 0, dataReceive.Length);
+                    usbReceiveAllData.Add(dataReceive);
                     if (DeviceInitProcess && DeviceLoadProcess)
                     {
                         if(DeviceInitState < AmplifierParamType.SYNCHRONIZED)
@@ -328,7 +328,7 @@ namespace SelbeRia
                         }
                         else
                         {
-                            foreach (byte[] data in usbResieveAllData)
+                            foreach (byte[] data in usbReceiveAllData)
                             {               
                                 ActiveDevice.SetDataChanged((AmplifierParamType)data[0], data);
                             }
@@ -398,8 +398,7 @@ namespace SelbeRia
                                 Array.Copy(UpdateBuff, UpdateBuffCount, dataPackage, 0, copyBuffSize);
                                 SendData(PackageType.USB_UDATE, dataPackage, copyBuffSize);
                                 UpdateBuffCount += copyBuffSize;
-                                double progressValue = UpdateBuffCount * 100 / UpdateBuff.Length;
-                                ActiveDevice.ProgressValue = (int)progressValue;
+                                ActiveDevice.ProgressValue = UpdateBuffCount * 100 / UpdateBuff.Length;
                                 dispatcherUpdateTimer.Start();
                             }
                             else
@@ -428,7 +427,7 @@ namespace SelbeRia
             CheckConnection();
         }
 
-        private void usb_OnSpeciviedDeviceRemoved(object sender, EventArgs e)
+        private void usb_OnSpecifiedDeviceRemoved(object sender, EventArgs e)
         {
             usb.Close();
             StopTimer();
@@ -515,7 +514,7 @@ namespace SelbeRia
             System.Windows.MessageBox.Show("Error while update!", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
         }
 
-        private void dispatcherTimer_Tick(object sender, EventArgs e)
+        private void DispatcherUpdateTimer_Tick(object sender, EventArgs e)
         {
             dispatcherUpdateTimer.Stop();
             ErrorUpdate();
