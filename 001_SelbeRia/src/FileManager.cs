@@ -20,7 +20,7 @@ namespace SelbeRia
         private static String InPresetDir  = Path.Combine(documentsPath, ProgramName+@"\Input Presets");
         private static String OutPresetDir = Path.Combine(documentsPath, ProgramName+@"\Output Presets");
 
-        private const int nameLenghtMax = 20;
+        private const int nameLengthMax = 20;
 
  
         public FileManager()
@@ -158,7 +158,7 @@ namespace SelbeRia
                     using (FileStream stream = new FileStream(
                         openFileDialog.FileName, FileMode.OpenOrCreate))
                     {
-                        output = (object)formatter.Deserialize(stream);
+                        output = formatter.Deserialize(stream);
                     }
                 }
                 catch
@@ -196,18 +196,18 @@ namespace SelbeRia
             int start = openFileDialog.FileName.LastIndexOf(@"\")+1;
             int end = openFileDialog.FileName.LastIndexOf("."); 
             if (end < start) { end = openFileDialog.FileName.Length; } // no extension to keep
-            int lenght = openFileDialog.FileName.Length - start;
-            int endLenght = openFileDialog.FileName.Length - end;
-            char[] temp = new char[lenght];
-            openFileDialog.FileName.CopyTo(start, temp, 0, lenght);
-            String temp2 = new string(temp);
+            int length = openFileDialog.FileName.Length - start;
+            int extensionLength = openFileDialog.FileName.Length - end;
+            char[] nameChars = new char[length];
+            openFileDialog.FileName.CopyTo(start, nameChars, 0, length);
+            String fileName = new string(nameChars);
 
-            if (temp2.Length > nameLenghtMax) //limiting the name length but keeping the extension
+            if (fileName.Length > nameLengthMax) //limiting the name length but keeping the extension
             {
-                temp2 = temp2.Remove(nameLenghtMax-endLenght, temp2.Length - nameLenghtMax); 
+                fileName = fileName.Remove(nameLengthMax-extensionLength, fileName.Length - nameLengthMax); 
             }
 
-            return PresetParamInput(output, temp2);
+            return PresetParamInput(output, fileName);
         }
 
         public OutputPresetViewModel DeserializeOutputPreset(IAmplifier amplifier)
@@ -236,20 +236,20 @@ namespace SelbeRia
             int start = openFileDialog.FileName.LastIndexOf(@"\")+1;
             int end = openFileDialog.FileName.LastIndexOf(".");
             if (end < start) { end = openFileDialog.FileName.Length; } // no extension to keep
-            int lenght = openFileDialog.FileName.Length - start;
-            int endLenght = openFileDialog.FileName.Length - end;
-            char[] temp = new char[lenght];
+            int length = openFileDialog.FileName.Length - start;
+            int extensionLength = openFileDialog.FileName.Length - end;
+            char[] nameChars = new char[length];
             
             
-            openFileDialog.FileName.CopyTo(start, temp, 0, lenght);
-            String temp2 = new string(temp);
+            openFileDialog.FileName.CopyTo(start, nameChars, 0, length);
+            String fileName = new string(nameChars);
 
-            if (temp2.Length > nameLenghtMax) //limiting the name length but keeping the extension
+            if (fileName.Length > nameLengthMax) //limiting the name length but keeping the extension
             {
-                temp2 = temp2.Remove(nameLenghtMax - endLenght, temp2.Length - nameLenghtMax);  
+                fileName = fileName.Remove(nameLengthMax - extensionLength, fileName.Length - nameLengthMax);  
             }
 
-            return PresetParamOutput(output, temp2, amplifier);
+            return PresetParamOutput(output, fileName, amplifier);
         }
 
         public PresetParam[] PresetParamInput(IInputPreset in_preset)
@@ -308,8 +308,8 @@ namespace SelbeRia
                 new PresetParam(ParamType.EQ4, SubParamType.EQ_BOOST, in_preset.EQ4.Boost),
                 new PresetParam(ParamType.EQ4, SubParamType.EQ_FREQ, in_preset.EQ4.Freq),
                 new PresetParam(ParamType.EQ4, SubParamType.EQ_Q, in_preset.EQ4.Q),
-                new PresetParam(ParamType.LIMITER, SubParamType.LIMITER_VOLTAGE, (Double)in_preset.Limiter.Voltage),
-                new PresetParam(ParamType.LIMITER, SubParamType.LIMITER_IMPEDANCE, (Double)in_preset.Limiter.Impedance)
+                new PresetParam(ParamType.LIMITER, SubParamType.LIMITER_VOLTAGE, in_preset.Limiter.Voltage),
+                new PresetParam(ParamType.LIMITER, SubParamType.LIMITER_IMPEDANCE, in_preset.Limiter.Impedance)
             };
         }
 
