@@ -43,14 +43,14 @@ namespace SelbeRia
             CheckUpdate(); 
             if (ConnectionError)
             {
-                TextBlock_Heder.Text = "Connection error!";
+                TextBlock_Header.Text = "Connection error!";
                 TextBlock_Model.Text = "Сheck internet connection.";
             }
             else
             {
                 if (ServerError)
                 {
-                    TextBlock_Heder.Text = "Server error!";
+                    TextBlock_Header.Text = "Server error!";
                     TextBlock_Model.Text = "Сontact the administrator.";
                 }
                 else
@@ -58,12 +58,12 @@ namespace SelbeRia
                     if (FileUpdate != null)
                     {
                         ButtonUpdate.Visibility = Visibility.Visible;
-                        TextBlock_Heder.Text = "New updates available:";
+                        TextBlock_Header.Text = "New updates available:";
                         TextBlock_Model.Text = StringModel + " V" + NewVersion;
                     }
                     else
                     {
-                        TextBlock_Heder.Text = "Your device firmware is up to date.";
+                        TextBlock_Header.Text = "Your device firmware is up to date.";
                         TextBlock_Model.Text = StringModel + " V" + StringVersion;
                     }
                 }
