@@ -12,7 +12,7 @@ namespace SelbeRia
     {
         public ShellView()
         {
-            // Builds the named controls that Caliburn.Micro binds to by name.
+            // Builds the named controls that the handlers below use.
             InitializeComponent();
 
             DataContextChanged += (sender, e) => ((INotifyPropertyChanged)e.NewValue).PropertyChanged += Shell_PropertyChanged;

@@ -83,7 +83,7 @@ namespace SelbeRia
         public static RoutedCommand AddTA604DCommand { get; set; }
         public static RoutedCommand AddTA804DCommand { get; set; }
         public static RoutedCommand AddFileCommand { get; set; }
-        public static RoutedCommand RemoveAmpplifierCommand { get; set; }
+        public static RoutedCommand RemoveAmplifierCommand { get; set; }
         public static RoutedCommand SaveAmplifierCommand { get; set; }
         public static RoutedCommand UpdateCommand { get; set; }
 
@@ -183,8 +183,7 @@ namespace SelbeRia
             if (ActiveItem == null) { return; }
             if (IsChanged)
             {
-                MessageBoxResult dlgresult = MessageBoxResult.None;
-                dlgresult = MessageBox.Show("Do you want to save this preset?", "Confirmation" , MessageBoxButton.YesNoCancel, MessageBoxImage.Question);
+                MessageBoxResult dlgresult = MessageBox.Show("Do you want to save this preset?", "Confirmation" , MessageBoxButton.YesNoCancel, MessageBoxImage.Question);
                 if (dlgresult == MessageBoxResult.Yes)
                 {
                     List<object> Presets = new List<object>();
@@ -225,8 +224,7 @@ namespace SelbeRia
             {
                 if (IsChanged)
                 {
-                    MessageBoxResult dlgresult = MessageBoxResult.None;
-                    dlgresult = MessageBox.Show("Do you want to save this preset?", "Confirmation", MessageBoxButton.YesNoCancel, MessageBoxImage.Question);
+                    MessageBoxResult dlgresult = MessageBox.Show("Do you want to save this preset?", "Confirmation", MessageBoxButton.YesNoCancel, MessageBoxImage.Question);
                     if (dlgresult == MessageBoxResult.Yes)
                     {
                         foreach (IAmplifier item in Items)
@@ -318,7 +316,7 @@ namespace SelbeRia
             }
         }
 
-        //Open : Save
+        //Save
         private void OnSaveCommand(object sender, ExecutedRoutedEventArgs e)
         {
             List<object> Presets = new List<object>();
@@ -428,7 +426,7 @@ namespace SelbeRia
                 ActivateItemAsync(new TA804DViewModel(ta));
         }
 
-        private void OnRemoveAmpplifierCommand(object sender, ExecutedRoutedEventArgs e)
+        private void OnRemoveAmplifierCommand(object sender, ExecutedRoutedEventArgs e)
         {
             var btn = sender as System.Windows.Controls.Button;
             if (btn == null) return;
@@ -552,7 +550,7 @@ namespace SelbeRia
             AddTA604DCommand = new RoutedCommand("AddTA604DCommand", typeof(ShellViewModel));
             AddTA804DCommand = new RoutedCommand("AddTA804DCommand", typeof(ShellViewModel));
             AddFileCommand = new RoutedCommand("AddFileCommand", typeof(ShellViewModel));
-            RemoveAmpplifierCommand = new RoutedCommand("RemoveAmpplifierCommand", typeof(ShellViewModel));
+            RemoveAmplifierCommand = new RoutedCommand("RemoveAmplifierCommand", typeof(ShellViewModel));
             SaveAmplifierCommand = new RoutedCommand("SaveAmplifierCommand", typeof(ShellViewModel));
             UpdateCommand = new RoutedCommand("UpdateCommand", typeof(ShellViewModel));
 
@@ -576,7 +574,7 @@ namespace SelbeRia
                 new CommandBinding(AddFileCommand, OnAddFileCommand, CanOnAddFileCommand));
 
             CommandManager.RegisterClassCommandBinding(typeof(System.Windows.Controls.Button), 
-                new CommandBinding(RemoveAmpplifierCommand, OnRemoveAmpplifierCommand));
+                new CommandBinding(RemoveAmplifierCommand, OnRemoveAmplifierCommand));
             CommandManager.RegisterClassCommandBinding(typeof(System.Windows.Controls.Button),
                 new CommandBinding(SaveAmplifierCommand, OnSaveAmplifierCommand));
 
