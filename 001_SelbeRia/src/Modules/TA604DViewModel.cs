@@ -1332,7 +1332,6 @@ namespace SelbeRia.Modules
             length += 2;
 
             //skip-bit
-            byte skipbit = (byte)(data[length] << 8 | data[length + 1]);
             // These two bytes are stepped over. The EQ offsets that follow depend on this gap of
             // 2.
             length += 2;
@@ -1391,11 +1390,11 @@ namespace SelbeRia.Modules
 
             Array.Copy(data, 1, setting, 0, 10);
 
-            InputPriorityViewModel chmgr = new InputPriorityViewModel();
-            chmgr.SetDataByte(setting);
+            InputPriorityViewModel parsed = new InputPriorityViewModel();
+            parsed.SetDataByte(setting);
             // InPriority is replaced by a new instance built from the parsed values, so
             // ParamChanged is joined to it again.
-            InPriority = new InputPriorityViewModel(chmgr.State, chmgr.InputChannel, chmgr.Trigger, chmgr.Overrun, chmgr.Release, chmgr.Gain);
+            InPriority = new InputPriorityViewModel(parsed.State, parsed.InputChannel, parsed.Trigger, parsed.Overrun, parsed.Release, parsed.Gain);
             InPriority.InputPriorityChanged += ParamChanged;
 
         }

@@ -942,14 +942,14 @@ namespace SelbeRia.Modules
             List<Byte> data = new List<byte>();
             if (type == AmplifierParamType.INFO)
             {
-                byte[] temp = new byte[20];
+                byte[] name = new byte[20];
                 // The name is zero-padded to 20 bytes. A name longer than 20 characters is cut to
                 // 20, the field's size.
-                Encoding.ASCII.GetBytes(this.Amp_Name, 0, Math.Min(this.Amp_Name.Length, temp.Length), temp, 0);
+                Encoding.ASCII.GetBytes(this.Amp_Name, 0, Math.Min(this.Amp_Name.Length, name.Length), name, 0);
                 data.Add((byte)type);
                 data.Add((byte)Amp_Model);
                 data.Add((byte)Amp_Version);
-                data.AddRange(temp);
+                data.AddRange(name);
 
                 _isAmpNameChanged = false;
             }
@@ -992,12 +992,12 @@ namespace SelbeRia.Modules
         public byte[] GetDataChanged(AmplifierParamType type, IInputChannel channel)
         {
             List<Byte> data = new List<byte>();
-            byte[] temp = new byte[20];
-            Encoding.ASCII.GetBytes(channel.CurrentPreset.Name, 0, Math.Min(channel.CurrentPreset.Name.Length, temp.Length), temp, 0);
+            byte[] name = new byte[20];
+            Encoding.ASCII.GetBytes(channel.CurrentPreset.Name, 0, Math.Min(channel.CurrentPreset.Name.Length, name.Length), name, 0);
 
             data.Add((byte)type);
             data.Add((byte)channel.SelectedPreset);
-            data.AddRange(temp);
+            data.AddRange(name);
             data.AddRange(channel.CurrentPreset.EQ1.GetDataByte());
             data.AddRange(channel.CurrentPreset.EQ2.GetDataByte());
             data.AddRange(channel.CurrentPreset.EQ3.GetDataByte());
@@ -1034,12 +1034,12 @@ namespace SelbeRia.Modules
         public byte[] GetDataChanged(AmplifierParamType type, IOutputChannel channel)
         {
             List<Byte> data = new List<byte>();
-            byte[] temp = new byte[20];
-            Encoding.ASCII.GetBytes(channel.CurrentPreset.Name, 0, Math.Min(channel.CurrentPreset.Name.Length, temp.Length), temp, 0);
+            byte[] name = new byte[20];
+            Encoding.ASCII.GetBytes(channel.CurrentPreset.Name, 0, Math.Min(channel.CurrentPreset.Name.Length, name.Length), name, 0);
 
             data.Add((byte)type);
             data.Add((byte)channel.SelectedPreset);
-            data.AddRange(temp);
+            data.AddRange(name);
             data.AddRange(channel.GetDelayDataByte());
             data.AddRange(channel.GetLimiterDataByte());
             data.AddRange(channel.CurrentPreset.EQ1.GetDataByte());
@@ -1124,7 +1124,7 @@ namespace SelbeRia.Modules
             // 0xXX Model
 
             // 0xXX Version
-            byte testmodel = data[pos];
+            byte model = data[pos];
             pos += 1;
 
             version = data[pos];
@@ -1193,7 +1193,7 @@ namespace SelbeRia.Modules
             int pos = 1;
             int selected;
             int len_name = 20;
-            int len_eq = 7;
+            int len_eq = EQ_SIZE;
             byte[] name = new byte[len_name];
             byte[] eq1 = new byte[len_eq];
             byte[] eq2 = new byte[len_eq];
@@ -1248,32 +1248,32 @@ namespace SelbeRia.Modules
         public void SetDataChanged(IMatrix_2x4 matrix, byte[] data)
         {
             int pos = 1;
-            int len_eq = 3;
-            byte[] eq1 = new byte[len_eq];
-            byte[] eq2 = new byte[len_eq];
-            byte[] eq3 = new byte[len_eq];
-            byte[] eq4 = new byte[len_eq];
-            byte[] eq5 = new byte[len_eq];
-            byte[] eq6 = new byte[len_eq];
-            byte[] eq7 = new byte[len_eq];
-            byte[] eq8 = new byte[len_eq];
+            int len_entry = 3;
+            byte[] m1 = new byte[len_entry];
+            byte[] m2 = new byte[len_entry];
+            byte[] m3 = new byte[len_entry];
+            byte[] m4 = new byte[len_entry];
+            byte[] m5 = new byte[len_entry];
+            byte[] m6 = new byte[len_entry];
+            byte[] m7 = new byte[len_entry];
+            byte[] m8 = new byte[len_entry];
 
-            Array.Copy(data, pos, eq1, 0, len_eq);
-            pos += len_eq;
-            Array.Copy(data, pos, eq2, 0, len_eq);
-            pos += len_eq;
-            Array.Copy(data, pos, eq3, 0, len_eq);
-            pos += len_eq;
-            Array.Copy(data, pos, eq4, 0, len_eq);
-            pos += len_eq;
-            Array.Copy(data, pos, eq5, 0, len_eq);
-            pos += len_eq;
-            Array.Copy(data, pos, eq6, 0, len_eq);
-            pos += len_eq;
-            Array.Copy(data, pos, eq7, 0, len_eq);
-            pos += len_eq;
-            Array.Copy(data, pos, eq8, 0, len_eq);
-            pos += len_eq;
+            Array.Copy(data, pos, m1, 0, len_entry);
+            pos += len_entry;
+            Array.Copy(data, pos, m2, 0, len_entry);
+            pos += len_entry;
+            Array.Copy(data, pos, m3, 0, len_entry);
+            pos += len_entry;
+            Array.Copy(data, pos, m4, 0, len_entry);
+            pos += len_entry;
+            Array.Copy(data, pos, m5, 0, len_entry);
+            pos += len_entry;
+            Array.Copy(data, pos, m6, 0, len_entry);
+            pos += len_entry;
+            Array.Copy(data, pos, m7, 0, len_entry);
+            pos += len_entry;
+            Array.Copy(data, pos, m8, 0, len_entry);
+            pos += len_entry;
 
            // Every entry starts at zero gain and disabled, and each is then overwritten from its
            // own 3 bytes.
@@ -1288,14 +1288,14 @@ namespace SelbeRia.Modules
                 new MatrixViewModel(0.0,false),
                 new MatrixViewModel(0.0,false),
             };
-            _matrix[0].SetDataByte(eq1);
-            _matrix[1].SetDataByte(eq2);
-            _matrix[2].SetDataByte(eq3);
-            _matrix[3].SetDataByte(eq4);
-            _matrix[4].SetDataByte(eq5);
-            _matrix[5].SetDataByte(eq6);
-            _matrix[6].SetDataByte(eq7);
-            _matrix[7].SetDataByte(eq8);
+            _matrix[0].SetDataByte(m1);
+            _matrix[1].SetDataByte(m2);
+            _matrix[2].SetDataByte(m3);
+            _matrix[3].SetDataByte(m4);
+            _matrix[4].SetDataByte(m5);
+            _matrix[5].SetDataByte(m6);
+            _matrix[6].SetDataByte(m7);
+            _matrix[7].SetDataByte(m8);
 
             this.SysMatrix = new Matrix_2x4ViewModel(_matrix);
             this.SysMatrix.IsChanged = false;
@@ -1319,7 +1319,7 @@ namespace SelbeRia.Modules
             short delay;
             short limiter;
             int len_name = 20;
-            int len_eq = 7;
+            int len_eq = EQ_SIZE;
             int len_limiter = 4;
             byte[] name = new byte[len_name];
             byte[] eq1 = new byte[len_eq];
@@ -1390,18 +1390,18 @@ namespace SelbeRia.Modules
         /// </summary>
         public void SetDataChanged(IInputPriority priority, byte[] data)
         {
-            byte[] temp = new byte[10];
-            Array.Copy(data, 1, temp, 0, 10);
+            byte[] setting = new byte[10];
+            Array.Copy(data, 1, setting, 0, 10);
 
-            InputPriorityViewModel _inputPriority = new InputPriorityViewModel();
-            _inputPriority.SetDataByte(temp);
+            InputPriorityViewModel parsed = new InputPriorityViewModel();
+            parsed.SetDataByte(setting);
             InPriority = new InputPriorityViewModel(
-                _inputPriority.State,
-                _inputPriority.InputChannel,
-                _inputPriority.Trigger,
-                _inputPriority.Overrun,
-                _inputPriority.Release,
-                _inputPriority.Gain
+                parsed.State,
+                parsed.InputChannel,
+                parsed.Trigger,
+                parsed.Overrun,
+                parsed.Release,
+                parsed.Gain
                 );
             InPriority.InputPriorityChanged += ParamChanged;
         }
