@@ -224,14 +224,14 @@ namespace SollaRa.Audio.Components.ViewModels
         /// </summary>
         public byte[] GetDataByte()
         {
-            int boostInt = (int)(Math.Round(Boost, 1) * MAX_Q);
-            byte state = (byte)(int)State;
+            int boostInt = (int)(Math.Round(Boost, 1) * 10);
+            byte state = (byte)State;
             byte type = (byte)Type;
             byte freq1 = (byte)((Freq & 0xFF00) >> 8);
             byte freq2 = (byte)(Freq & 0x00FF);
             byte boost1 = (byte)((boostInt & 0xFF00) >> 8);
             byte boost2 = (byte)((boostInt & 0x00FF));
-            byte q = (byte)(Math.Round(Q, 1) * MAX_Q);
+            byte q = (byte)(Math.Round(Q, 1) * 10);
             return new byte[] { state, type, freq1, freq2, boost1, boost2, q };
         }
 
@@ -247,9 +247,9 @@ namespace SollaRa.Audio.Components.ViewModels
             Freq = (data[2] << 8) | data[3];
             // The cast to short restores the sign. FF DD becomes -35, which gives a boost of -3.5.
             short boostShort = (short)((data[4] << 8) | data[5]);
-            Boost = boostShort / MAX_Q;
+            Boost = boostShort / 10.0;
 
-            Q = data[6] / MAX_Q;
+            Q = data[6] / 10.0;
         }
 
         /// <summary>
