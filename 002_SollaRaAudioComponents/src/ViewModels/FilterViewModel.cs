@@ -515,7 +515,7 @@ namespace SollaRa.Audio.Components.ViewModels
                 if (f != oldPos)
                 {
                     // Complex.Phase is in radians and is converted to degrees for plotting.
-                    FaseList.Add((CalculateFilterFdt(f, this.Freq, (double)this.Boost, (double)this.Q, this.Type)).Phase *180 / Math.PI);
+                    FaseList.Add((CalculateFilterFdt(f, this.Freq, this.Boost, this.Q, this.Type)).Phase *180 / Math.PI);
                 }
             }
             // Cleared so callers know the curve matches the current parameters.
@@ -537,7 +537,7 @@ namespace SollaRa.Audio.Components.ViewModels
                 var f = Math.Pow(10.0, i);
                 if (f != oldPos)
                 {
-                    FaseList.Add((CalculateFilterFdt(f, this.Freq, (double)this.Boost, (double)this.Q, this.Type)).Phase * 180 / Math.PI);
+                    FaseList.Add((CalculateFilterFdt(f, this.Freq, this.Boost, this.Q, this.Type)).Phase * 180 / Math.PI);
                 }
             }
             this.IsChanged = false;
@@ -570,7 +570,7 @@ namespace SollaRa.Audio.Components.ViewModels
                     {
                        // If Freq or Q is not positive, or Type has no case, the response is zero
                        // and this adds negative infinity.
-                       ModuleList.Add(20 * Math.Log10(CalculateFilterFdt(f, this.Freq, (double)this.Boost, (double)this.Q, this.Type).Magnitude));
+                       ModuleList.Add(20 * Math.Log10(CalculateFilterFdt(f, this.Freq, this.Boost, this.Q, this.Type).Magnitude));
                     }
                 }
             }

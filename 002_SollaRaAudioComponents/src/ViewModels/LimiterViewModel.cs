@@ -233,9 +233,9 @@ namespace SollaRa.Audio.Components.ViewModels
             int impedance = (int)(Math.Round(Impedance, 1) * 10); 
             byte valueH= (byte)((value & 0xFF00) >> 8); 
             byte valueL= (byte)(value & 0xFF);
-            byte impedaceH= (byte)((impedance & 0xFF00) >> 8);
+            byte impedanceH= (byte)((impedance & 0xFF00) >> 8);
             byte impedanceL= (byte)(impedance & 0xFF);
-            return new byte[] { valueH, valueL, impedaceH, impedanceL };
+            return new byte[] { valueH, valueL, impedanceH, impedanceL };
         }
 
         /// <summary>
@@ -254,8 +254,7 @@ namespace SollaRa.Audio.Components.ViewModels
         {
             // Event handlers are not copied, and the constructor re-clamps the voltage and marks
             // the clone changed.
-            LimiterViewModel Tmp = new LimiterViewModel(this.Name,this.Voltage,this.Impedance,this.MaxVoltage,this.MaxPower);
-            return Tmp;
+            return new LimiterViewModel(this.Name,this.Voltage,this.Impedance,this.MaxVoltage,this.MaxPower);
         }
     }
 }

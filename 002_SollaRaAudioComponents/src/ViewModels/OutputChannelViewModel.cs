@@ -338,9 +338,9 @@ namespace SollaRa.Audio.Components.ViewModels
             int impedance = (int)(Math.Round(CurrentPreset.Limiter.Impedance, 1) * 10);
             byte valueH = (byte)((value & 0xFF00) >> 8);
             byte valueL = (byte)(value & 0xFF);
-            byte impedaceH = (byte)((impedance & 0xFF00) >> 8);
+            byte impedanceH = (byte)((impedance & 0xFF00) >> 8);
             byte impedanceL = (byte)(impedance & 0xFF);
-            return new byte[] { valueH, valueL, impedaceH, impedanceL };
+            return new byte[] { valueH, valueL, impedanceH, impedanceL };
         }
     }
 }
