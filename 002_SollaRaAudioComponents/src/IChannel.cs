@@ -46,7 +46,7 @@ namespace SollaRa.Audio.Components
         event EventHandler<RoutedPropertyChangedEventArgs<Boolean>> PolarityChanged;
         #endregion
 
-        #region Methodss
+        #region Methods
 
         void Update();
 

@@ -17,10 +17,10 @@ namespace SollaRa.Audio.Components
 		/// <summary>
 		/// Copies the enable flag and gain exactly as given.
 		/// </summary>
-		public Matrix(IMatrix matix)
+		public Matrix(IMatrix matrix)
 		{
-			IsEnable = matix.IsEnable;
-			Gain = matix.Gain;
+			IsEnable = matrix.IsEnable;
+			Gain = matrix.Gain;
 		}
 	}
 }

@@ -18,7 +18,7 @@ namespace SollaRa.Audio.Components.ViewModels
         #endregion
 
 
-        #region Fileds
+        #region Fields
         private string _name;
         private double _DmsValue;
         private double _DmtValue;

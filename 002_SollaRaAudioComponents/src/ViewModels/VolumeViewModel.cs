@@ -17,7 +17,7 @@ namespace SollaRa.Audio.Components.ViewModels
         private const double VOLUME_MIN = -80.0;
         #endregion
 
-        #region Backup Valuse
+        #region Backup Values
         private double oldValue;
 
         private double _Value;
