@@ -20,7 +20,8 @@ namespace UIControl
     [TemplatePart(Name = "PART_PRESETEQ3", Type = typeof(EQControl))]
     [TemplatePart(Name = "PART_PRESETEQ4", Type = typeof(EQControl))]
     [TemplatePart(Name = "PART_PRESETEQ5", Type = typeof(EQControl))]
-    [TemplatePart(Name = "PART_BUTTON", Type = typeof(Button))]
+    [TemplatePart(Name = "PART_BUTTONSAVE", Type = typeof(Button))]
+    [TemplatePart(Name = "PART_BUTTONOPEN", Type = typeof(Button))]
     [TemplatePart(Name = "PART_PRESETNAME", Type = typeof(TextBlock))]
     public class InputChannelsController : Control
     {
@@ -96,15 +97,15 @@ namespace UIControl
             {
                 return;
             }
-            var oldTimeValue = e.OldValue;
-            var newTimeValue = e.NewValue;
+            var oldChannel = e.OldValue;
+            var newChannel = e.NewValue;
 
-            if (oldTimeValue != null)
+            if (oldChannel != null)
             {
                 ;
             }
 
-            if (newTimeValue != null)
+            if (newChannel != null)
             {
                 ;
             }
@@ -162,9 +163,9 @@ namespace UIControl
 
             // Removed first, so that a template applied again does not hook them twice.
             Loaded -= InputChannelsController_Loaded;
-            Unloaded -= InputChannelsController_UnLoaded;
+            Unloaded -= InputChannelsController_Unloaded;
             Loaded += InputChannelsController_Loaded;
-            Unloaded += InputChannelsController_UnLoaded;
+            Unloaded += InputChannelsController_Unloaded;
         }
 
         /// <summary>
@@ -347,7 +348,7 @@ namespace UIControl
         /// Removes the band and combo handlers so the channel model no longer calls into this
         /// control after it leaves the tree.
         /// </summary>
-        private void InputChannelsController_UnLoaded(object sender, RoutedEventArgs e)
+        private void InputChannelsController_Unloaded(object sender, RoutedEventArgs e)
         {
             if (InputChannel != null)
             {
@@ -373,13 +374,13 @@ namespace UIControl
         /// </summary>
         protected static void OnButtonCommand(object sender, ExecutedRoutedEventArgs e)
         {
-            var output = sender as InputChannelsController;
-            if (output == null)
+            var controller = sender as InputChannelsController;
+            if (controller == null)
             {
                 return;
             }
 
-            output.OnButtonClick();
+            controller.OnButtonClick();
         }
         /// <summary>
         /// For Custom, saves a snapshot of the current EQ and exposes the command as SaveCommand.

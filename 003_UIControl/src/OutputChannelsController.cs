@@ -86,9 +86,9 @@ namespace UIControl
             m_Preset.SetBinding(ComboBox.SelectedIndexProperty, new Binding("OutputChannel.SelectedPreset") { Source = this, Mode = BindingMode.TwoWay });
 
             Loaded -= OutputChannelsController_Loaded;
-            Unloaded -= OutputChannelsController_UnLoaded;
+            Unloaded -= OutputChannelsController_Unloaded;
             Loaded += OutputChannelsController_Loaded;
-            Unloaded += OutputChannelsController_UnLoaded;
+            Unloaded += OutputChannelsController_Unloaded;
         }
 
         void ComboBox_PreviewMouseWheel(object sender, MouseWheelEventArgs e)
@@ -224,7 +224,7 @@ namespace UIControl
             }
         }
 
-        private void OutputChannelsController_UnLoaded(object sender, RoutedEventArgs e)
+        private void OutputChannelsController_Unloaded(object sender, RoutedEventArgs e)
         {
             if (OutputChannel != null)
             {
@@ -241,13 +241,13 @@ namespace UIControl
 
         protected static void OnButtonCommand(object sender, ExecutedRoutedEventArgs e)
         {
-            var output = sender as OutputChannelsController;
-            if (output == null)
+            var controller = sender as OutputChannelsController;
+            if (controller == null)
             {
                 return;
             }
 
-            output.OnButtonClick();
+            controller.OnButtonClick();
         }
 
         /// <summary>
